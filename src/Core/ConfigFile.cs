@@ -448,6 +448,7 @@ public class ConfigFile {
 				if(line[length-1] != ']') {
 					Log.Instance.WriteLine("error at line " + lineCount + ": missing section end tag ']'");
 					Sections.Clear();
+					file.Close();
 					return false;
 				}
 				
@@ -462,6 +463,7 @@ public class ConfigFile {
 				if(posEqual < 0) {
 					Log.Instance.WriteLine("error at line " + lineCount + ": missing '=' tag");
 					Sections.Clear();
+					file.Close();
 					return false;
 				}
 				
@@ -473,11 +475,13 @@ public class ConfigFile {
 					if(value.Length<2) {
 						Log.Instance.WriteLine("error at line " + lineCount + ": quote not closed: '" + value + "'");
 						Sections.Clear();
+						file.Close();
 						return false;
 					}
 					if(value[value.Length-1]!='"') {
 						Log.Instance.WriteLine("error at line " + lineCount + ": quote not closed at end of string: '" + value + "'");
 						Sections.Clear();
+						file.Close();
 						return false;
 					}
 					value = value.Substring(1,value.Length-2);
@@ -488,6 +492,7 @@ public class ConfigFile {
 					if(AttributeCharset.IndexOf(ch) < 0) {
 						Log.Instance.WriteLine("error at line " + lineCount + ": invalid characters for attribute: '" + attr + "'");
 						Sections.Clear();
+						file.Close();
 						return false;
 					}
 				}
