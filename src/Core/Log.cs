@@ -125,11 +125,11 @@ namespace Core
 			String MethodArguments = "";
 
 			StackTrace st = new StackTrace(true);
-			if (st.FrameCount > 2)
+			if (st.FrameCount > 1)
 			{
-				// Frame 0 is Write and frame 1 is its caller, so frame 2 is the method that called
-				// the caller. With two frames or fewer, the four fields stay empty.
-				StackFrame sf = st.GetFrame(2);
+				// Frame 0 is Write and frame 1 is its caller, the method that reports the
+				// exception. With one frame only, the four fields stay empty.
+				StackFrame sf = st.GetFrame(1);
 				MethodBase mb = sf.GetMethod();
 				ParameterInfo[] pis = mb.GetParameters();
 				string strPa = "";
