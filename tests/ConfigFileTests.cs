@@ -56,6 +56,15 @@ namespace Tests
 			Assert.True(back.ReadFile(FileName));
 			Assert.Equal("main", back.Get("", "name"));
 			Assert.Equal("café", back.Get("net", "host"));
+
+			// After Unset(null, null) the unnamed section is set after a named one.
+			config.Unset(null, null);
+			config.Set("net", "host", "b");
+			config.Set("", "name", "c");
+			Assert.True(config.WriteFile(FileName));
+			Assert.True(back.ReadFile(FileName));
+			Assert.Equal("c", back.Get("", "name"));
+			Assert.Null(back.Get("net", "name"));
 		}
 
 		[Fact]

@@ -15,7 +15,7 @@ namespace Tests
 
 		public LogTests()
 		{
-			// A failed Open is the one way to leave the file, so each test starts on the console.
+			// A failed Open closes any file, so each test starts on the console.
 			Log.UseConsole = false;
 			Assert.False(Log.Open(Path.Combine(FileName, "missing", "log.txt")));
 			Log.ShowDate = Log.ShowThreadID = Log.ShowFile = Log.ShowMethod = Log.ShowLine = false;
@@ -58,6 +58,7 @@ namespace Tests
 		[Fact]
 		public void ConsoleTakesTheLinesWithoutAFile()
 		{
+			Log.Close();
 			Log.WriteLine("hello");
 			Assert.Equal("hello" + Environment.NewLine, ConsoleOut.ToString());
 			Log.UseConsole = false;

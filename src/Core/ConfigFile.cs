@@ -251,11 +251,15 @@ public class ConfigFile {
 		file.WriteLine("# file written on " + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"));
 		file.WriteLine();
 		
-		for(int i=0; i<Sections.Count; i++) {
-			Section section = Sections[i];
+		// The unnamed main section is written first and without a header, wherever it stands in
+		// Sections, so reading the file back puts its attributes into section 0 again.
+		Section main = Sections.Find("");
+		for(int i=-1; i<Sections.Count; i++) {
+			Section section = (i < 0) ? main : Sections[i];
+			if(section == null || (i >= 0 && section == main)) {
+				continue;
+			}
 			
-			// The unnamed main section is written without a header, so reading the file back puts
-			// its attributes into section 0 again.
 			if(section.Name != "") {
 				file.WriteLine("[" + section.Name + "]");
 			}

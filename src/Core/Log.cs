@@ -83,17 +83,22 @@ namespace Core
 		/// <returns>是否成功。</returns>		
 		public bool Open(string Filename)
 		{
+			StreamWriter Previous = StreamOut;
 			try
 			{
 				StreamOut = new StreamWriter(Filename, false, Encoding.UTF8);
 			}
 			catch (Exception Error)
 			{
-				// This is logged before StreamOut is cleared, so the error goes to any previously
-				// opened file, or else to the console.
+				// This is logged before StreamOut is closed and cleared, so the error goes to any
+				// previously opened file, or else to the console.
 				Instance.WriteLine(Error.ToString());
-				StreamOut = null;
+				Close();
 				return false;
+			}
+			if (Previous != null)
+			{
+				Previous.Close();
 			}
 			StreamOut.AutoFlush = false;
 			return true;
@@ -101,7 +106,11 @@ namespace Core
 
 		public void Close()
 		{
-			StreamOut.Flush();
+			if (StreamOut != null)
+			{
+				StreamOut.Close();
+				StreamOut = null;
+			}
 		}
 
 		public void Trace()
