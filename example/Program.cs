@@ -29,6 +29,12 @@ namespace Example
 			{
 				return 1;
 			}
+			// Written before ConvertTextualValues, since an expanded new line would not read back.
+			config.Set("", "written", "yes");
+			if (!config.WriteFile(args[1]))
+			{
+				return 1;
+			}
 			config.ConvertTextualValues();
 			Log.Instance.WriteLine(config.Dump());
 
@@ -42,9 +48,7 @@ namespace Example
 				increase(bar, 1);
 			}
 			Log.Instance.WriteLine("progress bar: " + bar.Value + "/" + bar.Maximum);
-
-			config.Set("", "written", "yes");
-			return config.WriteFile(args[1]) ? 0 : 1;
+			return 0;
 		}
 	}
 }
