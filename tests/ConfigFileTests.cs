@@ -49,13 +49,14 @@ namespace Tests
 		public void WriteFileReadsBack()
 		{
 			ConfigFile config = new ConfigFile();
-			config.ReadString("name = main\n[net]\nhost = café\n");
+			config.ReadString("name = main\n[net]\nhost = café\npad = \" a \"\n");
 			Assert.True(config.WriteFile(FileName));
 
 			ConfigFile back = new ConfigFile();
 			Assert.True(back.ReadFile(FileName));
 			Assert.Equal("main", back.Get("", "name"));
 			Assert.Equal("café", back.Get("net", "host"));
+			Assert.Equal(" a ", back.Get("net", "pad"));
 
 			// After Unset(null, null) the unnamed section is set after a named one.
 			config.Unset(null, null);

@@ -265,9 +265,13 @@ public class ConfigFile {
 			}
 			
 			for(int j=0; j<section.Attributes.Count; j++) {
-				// Values are written without quotes. Any value with leading or trailing spaces, or
-				// with a leading quote, will read back differently.
-				file.WriteLine(section.Attributes[j].Name + " = " + section.Attributes[j].Value);
+				// A value with leading or trailing spaces, or with a leading quote, is written in
+				// quotes, so it reads back the same.
+				string value = section.Attributes[j].Value;
+				if(value != null && (value.Trim() != value || value.StartsWith("\""))) {
+					value = "\"" + value + "\"";
+				}
+				file.WriteLine(section.Attributes[j].Name + " = " + value);
 			}
 			file.WriteLine();
 		}
